@@ -39,7 +39,7 @@ namespace GrindstoneSkills
                 return;
             }
 
-            HookGuard.Run("breath", tick => Step(tick.player, tick.dt, tick.underwater), (player, dt, underwater));
+            PatchGuard.Guard.Run("breath", tick => Step(tick.player, tick.dt, tick.underwater), (player, dt, underwater));
         }
 
 
