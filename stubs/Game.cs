@@ -55,7 +55,6 @@ public class MessageHud
 {
     public enum MessageType
     {
-        TopLeft,
         Center,
     }
 }
@@ -72,7 +71,6 @@ public class HitData
 {
     public enum HitType
     {
-        Undefined,
         Drowning,
     }
 
@@ -91,8 +89,7 @@ public class Skills
 {
     public enum SkillType
     {
-        None,
-        Swim = 103,
+        Swim,
     }
 
     public class SkillDef

@@ -40,19 +40,18 @@ namespace UnityEngine
 
     public struct Color
     {
-        public float r, g, b, a;
+        public float r, g, b;
 
         public Color(float r, float g, float b)
         {
             this.r = r;
             this.g = g;
             this.b = b;
-            a = 1f;
         }
 
         public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
 
-        public static Color operator *(Color c, float f) => new Color(c.r * f, c.g * f, c.b * f) { a = c.a * f };
+        public static Color operator *(Color c, float f) => new Color(c.r * f, c.g * f, c.b * f);
 
         public override string ToString() => $"RGB({r:0.000}, {g:0.000}, {b:0.000})";
     }
@@ -85,7 +84,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         G,
     }
 
@@ -164,20 +162,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive) where T : Component
         {
-            var own = GetComponent<T>();
-            if (own != null)
-            {
-                return own;
-            }
+            var found = GetComponent<T>();
             foreach (var child in transform.children)
             {
-                var found = includeInactive || child.gameObject.activeSelf ? child.gameObject.GetComponentInChildren<T>(includeInactive) : null;
-                if (found != null)
-                {
-                    return found;
-                }
+                found ??= child.gameObject.GetComponentInChildren<T>(includeInactive);
             }
-            return null;
+            return found;
         }
     }
 
@@ -238,9 +228,6 @@ namespace UnityEngine
     public enum ParticleSystemForceFieldShape
     {
         Sphere,
-        Hemisphere,
-        Cylinder,
-        Box,
     }
 
     // The engine's curves are plain numbers here.
