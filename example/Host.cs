@@ -90,6 +90,12 @@ namespace Example
             }
         }
 
+        // The demister field the fog lift put on the ship, if any.
+        public static ParticleSystemForceField Mist(Ship ship)
+        {
+            return ship.transform.children.SingleOrDefault(child => child.gameObject.name == "grindstone_foglift")?.gameObject.GetComponent<ParticleSystemForceField>();
+        }
+
         // One frame with the fog lift key going down in it.
         public static void Press()
         {

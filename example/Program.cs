@@ -90,15 +90,14 @@ namespace Example
             }
             nextReport += 1f;
             var breath = player.GetSEMan().GetStatusEffect("grindstone_breath".GetStableHashCode());
-            var mist = ship?.transform.children.Find(child => child.gameObject.name == "grindstone_foglift");
-            var force = mist?.gameObject.GetComponent<ParticleSystemForceField>();
+            var mist = ship == null ? null : Host.Mist(ship);
             Console.WriteLine($"{Time.time - start,6:0.00}s | depth {Floating.WaterLevel - player.m_eye.position.y,5:0.0} m"
                 + $" | breath {(breath == null ? "-" : breath.m_name + " " + breath.GetIconText())}"
                 + $" | health {player.m_health:0}/{player.GetMaxHealth():0}"
                 + $" | camera {Camera.main.transform.position.y - Floating.WaterLevel,5:0.0} m over water"
                 + $" | fog {RenderSettings.fogColor} density {RenderSettings.fogDensity:0.0000}"
                 + $" | hand {player.m_rightItem?.m_shared.m_name ?? "-"}"
-                + $" | mist {(force == null ? "-" : $"radius {force.endRange:0} on {mist.parent.gameObject.name}")}");
+                + $" | mist {(mist == null ? "-" : $"radius {mist.endRange:0} on {mist.transform.parent.gameObject.name}")}");
         }
     }
 }

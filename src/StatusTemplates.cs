@@ -8,11 +8,14 @@ namespace GrindstoneSkills.StatusTemplates
     public class StatusTemplate<T> where T : StatusEffect
     {
         private readonly string name;
+        // Hashed once: Has runs every frame while the icon shows.
+        private readonly int hash;
         private T template;
 
         public StatusTemplate(string name)
         {
             this.name = name;
+            hash = name.GetStableHashCode();
         }
 
         // Made on first use, when the engine is up.
@@ -28,7 +31,7 @@ namespace GrindstoneSkills.StatusTemplates
 
         public bool Has(Player player)
         {
-            return player.GetSEMan().HaveStatusEffect(name.GetStableHashCode());
+            return player.GetSEMan().HaveStatusEffect(hash);
         }
 
         public T Hold(Player player)
@@ -38,7 +41,7 @@ namespace GrindstoneSkills.StatusTemplates
 
         public void Drop(Player player)
         {
-            player.GetSEMan().RemoveStatusEffect(name.GetStableHashCode());
+            player.GetSEMan().RemoveStatusEffect(hash);
         }
     }
 }

@@ -135,7 +135,6 @@ namespace UnityEngine
     {
         public readonly Transform transform;
         public int layer;
-        public bool activeSelf = true;
         private readonly List<Component> components = new List<Component>();
 
         public GameObject(string name)
@@ -144,7 +143,10 @@ namespace UnityEngine
             transform = new Transform(this);
         }
 
-        public void SetActive(bool value) => activeSelf = value;
+        // Nothing runs or draws here, so being active changes nothing.
+        public void SetActive(bool value)
+        {
+        }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 

@@ -37,11 +37,6 @@ namespace Tests
             return ship;
         }
 
-        private static ParticleSystemForceField Mist(Ship ship)
-        {
-            return ship.transform.children.SingleOrDefault(c => c.gameObject.name == "grindstone_foglift")?.gameObject.GetComponent<ParticleSystemForceField>();
-        }
-
         private static string Last(Player player) => player.m_messages.LastOrDefault();
 
         [Fact]
@@ -216,22 +211,22 @@ namespace Tests
             Assert.Equal(Host.GameFogDensity * 0.6f, RenderSettings.fogDensity, 4);
             Host.Run(1.5f);
             Assert.Equal(Host.GameFogDensity * 0.2f, RenderSettings.fogDensity, 5);
-            var mist = Mist(ship);
+            var mist = Host.Mist(ship);
             Assert.Equal((20f, 0.5f), (mist.endRange, mist.gravity));
             Assert.NotNull(mist.GetComponent<Demister>());
             Host.Run(1f);
-            Assert.Same(mist, Mist(ship));
+            Assert.Same(mist, Host.Mist(ship));
 
             var next = Host.Ship();
             ship.m_players.Remove(player);
             next.m_players.Add(player);
             next.m_nview.InvokeRPC(ZNetView.Everybody, Rpc, 2L);
             Host.Frame();
-            Assert.Null(Mist(ship));
-            Assert.NotNull(Mist(next));
+            Assert.Null(Host.Mist(ship));
+            Assert.NotNull(Host.Mist(next));
             Time.time += 120f;
             Host.Frame();
-            Assert.Null(Mist(next));
+            Assert.Null(Host.Mist(next));
         }
 
         [Fact]
@@ -268,7 +263,7 @@ namespace Tests
             Assert.Empty(player.m_messages);
             Assert.False(lifted);
             Assert.Equal(Host.GameFogDensity, RenderSettings.fogDensity);
-            Assert.Null(Mist(ship));
+            Assert.Null(Host.Mist(ship));
         }
 
         [Fact]
