@@ -30,7 +30,7 @@ namespace GrindstoneSkills
             if (!Hotkeys.Hotkey.Pressed(SailingSettings.FogLiftKey)
                 || !player.TakeInput())
                 return;
-            PatchGuard.Guard.Run("fog lift key", (Player p) => TrySend(p), player);
+            PatchGuard.Guard.Run("fog lift key", TrySend, player);
         }
 
         private static void TrySend(Player player)
@@ -216,7 +216,7 @@ namespace GrindstoneSkills
     public static class FogLiftState
     {
         private static readonly int UntilHash =
-            StringExtensionMethods.GetStableHashCode("grindstone_foglift_until");
+            "grindstone_foglift_until".GetStableHashCode();
 
         public static void Write(ZDO zdo, float seconds)
         {
