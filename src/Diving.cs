@@ -108,7 +108,7 @@ namespace GrindstoneSkills
                 {
                     return;
                 }
-                PatchGuard.Guard.Run("diving", swim => Steer(swim.Item1, swim.Item2), (Player.m_localPlayer, dt));
+                PatchGuard.Guard.Run("diving", swim => Steer(swim.player, swim.dt), (player: Player.m_localPlayer, dt));
             }
         }
     }
