@@ -5,7 +5,7 @@ namespace GrindstoneSkills
 {
     public static class BreathIcon
     {
-        private static readonly StatusTemplates.StatusTemplate<BreathEffect> Breath = new StatusTemplates.StatusTemplate<BreathEffect>("grindstone_breath");
+        private static readonly StatusTemplates.StatusTemplate<BreathEffect> Template = new StatusTemplates.StatusTemplate<BreathEffect>("grindstone_breath");
         private static BreathEffect shown;
 
 
@@ -13,10 +13,10 @@ namespace GrindstoneSkills
         {
             // Re-adds the effect if it was removed by anything else, so the cached one is never
             // stale.
-            if (shown == null || !Breath.Has(player))
+            if (shown == null || !Template.Has(player))
             {
                 Dress(player);
-                shown = Breath.Hold(player);
+                shown = Template.Hold(player);
             }
 
             if (shown != null)
@@ -29,13 +29,13 @@ namespace GrindstoneSkills
         public static void Hide(Player player)
         {
             shown = null;
-            Breath.Drop(player);
+            Template.Drop(player);
         }
 
 
         private static void Dress(Player player)
         {
-            var effect = Breath.Get();
+            var effect = Template.Get();
             effect.m_name = Translations.Lang.Get("gs_swim_breath");
             effect.m_tooltip = Translations.Lang.Get("gs_swim_breath_tooltip");
             // Null when the swim skill has no definition, leaving the icon empty.
