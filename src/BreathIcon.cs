@@ -1,6 +1,3 @@
-using UnityEngine;
-
-
 namespace GrindstoneSkills
 {
     public static class BreathIcon
