@@ -165,7 +165,7 @@ namespace Tests
             var ship = Host.Ship();
             Host.Press();
             Assert.Equal("Lifting the fog needs Sailing 75", Last(player));
-            player.GetSkills().m_levels[SailingSkill.Type] = 75f;
+            player.GetSkills().m_levels[SailingSkill.Type] = FogLiftInput.Level;
             Host.Press();
             Assert.Equal("Stand aboard a ship to lift the fog", Last(player));
             ship.m_players.Add(player);
@@ -174,7 +174,7 @@ namespace Tests
             Assert.True(FogLiftState.Lifted(ship));
             Host.Press();
             Assert.Equal("The fog can be lifted again in 300s", Last(player));
-            Time.time += 120f;
+            Time.time += FogLiftInput.Duration;
             Assert.False(FogLiftState.Lifted(ship));
         }
 
@@ -224,7 +224,7 @@ namespace Tests
             Host.Frame();
             Assert.Null(Host.Mist(ship));
             Assert.NotNull(Host.Mist(next));
-            Time.time += 120f;
+            Time.time += FogLiftInput.Duration;
             Host.Frame();
             Assert.Null(Host.Mist(next));
         }
@@ -257,7 +257,7 @@ namespace Tests
             Host.Press();
             ship.m_nview.InvokeRPC(ZNetView.Everybody, Rpc, 2L);
             var lifted = FogLiftState.Lifted(ship);
-            FogLiftState.Write(ship.m_nview.GetZDO(), 120f);
+            FogLiftState.Write(ship.m_nview.GetZDO(), FogLiftInput.Duration);
             Host.Run(1f);
             GameSkillSettings.Sailing.Value = true;
             Assert.Empty(player.m_messages);
